@@ -348,7 +348,7 @@ namespace FXPresentation
 					frame.IsHitTestVisible = false;
 				} else if (se.type == CSlideElement.TYPE.TYPE_VIDEO) {
 					mediaElement = new System.Windows.Controls.MediaElement();
-					mediaElement.Source = new Uri(se.text);
+					mediaElement.Source = new Uri(se.text.IndexOf(':') == -1 ? path + "\\" + se.text : se.text);
 					mediaElement.LoadedBehavior = System.Windows.Controls.MediaState.Manual;
 					mediaElement.UnloadedBehavior = System.Windows.Controls.MediaState.Pause;
 					mediaElement.IsHitTestVisible = false;
@@ -501,7 +501,9 @@ namespace FXPresentation
 			if (System.IO.File.Exists(name)) {
 				string pathname = System.IO.Path.GetDirectoryName(name);
 				System.IO.Directory.SetCurrentDirectory(pathname);
+				curPath = pathname;
 				theSlide.DoLoad(ref name);
+				timeKeeper.SetMinutes(theSlide.GetTimekeeperMinutes());
 				currentPage = 0;
 				lastOpenedFileName = name;
 				DoReopenJumpWindow();
@@ -667,7 +669,7 @@ RoutedEventArgs e) {
 			int ss = page + 1;
 			while (ss < theSlide.GetMaxPage()) {
 				if (theSlide.GetSlideElement(ss, ref se)) {
-					if (se.treeMode == CSlideElement.TREE_MODE.MODE_NORMAL) {
+					if (se.treeMode == CSlideElement.TREEMODE.NONE) {
 						nextWindow.Write(se, GetText2(ss));
 						break;
 					}
@@ -694,7 +696,7 @@ RoutedEventArgs e) {
 			int ss = page + 1;
 			while (ss < theSlide.GetMaxPage()) {
 				if (theSlide.GetSlideElement(ss, ref se)) {
-					if (se.treeMode == CSlideElement.TREE_MODE.MODE_NORMAL) {
+					if (se.treeMode == CSlideElement.TREEMODE.NONE) {
 						WriteToSideShow(se, GetText2(ss), se_current);
 						break;
 					}
