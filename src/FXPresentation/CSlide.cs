@@ -1260,7 +1260,7 @@ namespace FXPresentation
                     int g = hex2dec(text[3]) * 16 + hex2dec(text[4]);
                     int b = hex2dec(text[5]) * 16 + hex2dec(text[6]);
                     int a = hex2dec(text[7]) * 16 + hex2dec(text[8]);
-                    retColor = Color.FromArgb(r, g, b, a);
+                    retColor = Color.FromArgb(a, r, g, b);
                     return retColor;
                 }
                 else
