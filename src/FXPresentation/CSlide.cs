@@ -945,6 +945,9 @@ namespace FXPresentation
                 e.text = e.text.Replace("\\n", " ");
             }
 
+            if (errorString.Length > 0)
+                MessageBox.Show(errorString.ToString());
+
             return true;
         }
 

@@ -96,6 +96,17 @@ namespace FXPresentation.Tests
             File.WriteAllText(Path.Combine(dir, "movie.wmv"), "");
             File.WriteAllText(Path.Combine(dir, "page.html"), "");
             File.WriteAllText(Path.Combine(dir, "next.txt"), "");
+            // The mistakes come up in a modal box; a timer closes it and notes that it was there.
+            bool boxShown = false;
+            System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 100 };
+            closer.Tick += (s, e) =>
+            {
+                if (System.Windows.Forms.Application.OpenForms.Count == 0)
+                    return;
+                boxShown = true;
+                System.Windows.Forms.Application.OpenForms[0].Close();
+            };
+            closer.Start();
             CSlide slide = Load(
                 ".image missing.png",
                 ".image pic.png",
@@ -106,6 +117,8 @@ namespace FXPresentation.Tests
                 ".web nothere.html",
                 ".load next.txt");
 
+            closer.Dispose();
+            Assert.True(boxShown);
             Assert.Equal(5, slide.GetMaxPage());
             Assert.Equal(CSlideElement.TYPE.TYPE_IMAGE, Slide(slide, 0).type);
             Assert.Equal("pic.png", Slide(slide, 0).text);
