@@ -536,6 +536,7 @@ namespace FXPresentation
 				int gotoPage = SearchLabel(se.text);
 				if (gotoPage != -1) {
 					if (gotoPage != page) {
+						currentPage = gotoPage;
 						SetPage(gotoPage);
 						return true;
 					}
