@@ -972,6 +972,7 @@ namespace FXPresentation
             e.bgcolor2 = tmp.bgcolor2;
             e.bgcolor = tmp.bgcolor;
             e.color = tmp.color;
+            e.color2 = tmp.color2;
             e.fontName = tmp.fontName;
 
             e.text = tmp.text;
@@ -1009,6 +1010,7 @@ namespace FXPresentation
             e.fontBold = tmp.fontBold;
 
             e.meshName = tmp.meshName;
+            e.subMeshName = tmp.subMeshName;
             e.meshRotMode = tmp.meshRotMode;
             e.meshRotSpeed = tmp.meshRotSpeed;
 

@@ -64,6 +64,7 @@ namespace FXPresentation.Tests
             Assert.Equal("はじめに\\n二行目", first.text);
             Assert.Equal("INTRO", first.label);
             Assert.Equal(Color.Red.ToArgb(), first.color.ToArgb());
+            Assert.Equal(Color.Red.ToArgb(), first.color2.ToArgb());
             Assert.Equal(Color.FromArgb(0, 0, 0x80).ToArgb(), first.bgcolor.ToArgb());
             Assert.Equal(5, first.line);
 
@@ -115,11 +116,13 @@ namespace FXPresentation.Tests
                 ".web page.html",
                 ".web http://localhost/",
                 ".web nothere.html",
-                ".load next.txt");
+                ".load next.txt",
+                ".submesh head",
+                ".mesh pic.png");
 
             closer.Dispose();
             Assert.True(boxShown);
-            Assert.Equal(5, slide.GetMaxPage());
+            Assert.Equal(6, slide.GetMaxPage());
             Assert.Equal(CSlideElement.TYPE.TYPE_IMAGE, Slide(slide, 0).type);
             Assert.Equal("pic.png", Slide(slide, 0).text);
             string folder = "file:///" + dir.Replace('\\', '/') + "/";
@@ -130,6 +133,8 @@ namespace FXPresentation.Tests
             Assert.Equal("http://localhost/", Slide(slide, 3).text);
             Assert.Equal(CSlideElement.TYPE.TYPE_LOAD, Slide(slide, 4).type);
             Assert.Equal("next.txt", Slide(slide, 4).text);
+            Assert.Equal(CSlideElement.TYPE.TYPE_MESH, Slide(slide, 5).type);
+            Assert.Equal("head", Slide(slide, 5).subMeshName);
         }
 
         [Fact]
