@@ -44,6 +44,7 @@ namespace FXPresentation
 
             fullScreenModes = FullScreenModes.OFF;
             bIsExistHideNavigationBar = false;
+            timekeeperMinutes = 5;
 
 
             SlideList = new System.Collections.ArrayList();

@@ -168,6 +168,12 @@ namespace FXPresentation.Tests
             Assert.False(Slide(slide, 0).isTimeKeeperStart);
             Assert.True(Slide(slide, 1).isTimeKeeperStart);
             Assert.False(Slide(slide, 2).isTimeKeeperStart);
+
+            // Ctrl+R and Ctrl+O read another script into the same CSlide, as DoOpen does.
+            string other = Path.Combine(dir, "other.txt");
+            File.WriteAllText(other, "next");
+            Assert.True(slide.DoLoad(ref other));
+            Assert.Equal(5, slide.GetTimekeeperMinutes());
         }
 
         [Fact]
